@@ -1,6 +1,6 @@
 #!/usr/bin/env python3
-"""Stand-in (substituto local) dos web services das autoridades fiscais: SEFAZ de NF-e e CT-e.
-Não é o serviço real: serve só para o IxreLor rodar e ser testado nesta máquina,
+"""Stand-in (substituto local) dos web services das autoridades fiscais: SEFAZ de NF-e e CT-e e
+SEF/SC do PAF-ECF. Não é o serviço real: serve só para o IxreLor rodar e ser testado nesta máquina,
 que não alcança os hosts oficiais.
 
 Roda como proxy HTTP em 127.0.0.1 (o http_proxy do Mono aponta para ele): responde a CONNECT host:443
@@ -10,8 +10,8 @@ memória nesta execução, no leiaute dos manuais (cStat, xMotivo, protocolos e 
 
 Uso: sefaz.py PASTA_DA_CA ARQUIVO_DA_PORTA
 """
-import base64, datetime, gzip, http.server, itertools, os, re, socketserver, ssl, subprocess
-import sys, tempfile, threading
+import base64, datetime, gzip, http.server, io, itertools, os, re, socketserver, ssl, subprocess
+import sys, tempfile, threading, zipfile
 from xml.dom import minidom
 from xml.sax.saxutils import escape
 
@@ -22,7 +22,7 @@ VER_APLIC = 'IXRELOR-STANDIN'
 
 contador = itertools.count(1)
 trava = threading.RLock()
-recibos = {}
+recibos, recibos_paf = {}, {}
 
 
 # --- XML ---------------------------------------------------------------------------------------
@@ -293,6 +293,62 @@ SERVICOS = {
 LOTE_200 = (WSDL % ('nfe', 'NfeRecepcao2'), 'nfeRecepcaoLote2', envi_nfe)
 
 
+# --- PAF-ECF (SEF/SC) --------------------------------------------------------------------------
+
+def erro_xml(xml, raiz, validar_assinatura=False, validar_schema=True):
+    """Texto do erro do arquivo, ou None quando ele passa nas validações pedidas."""
+    try:
+        doc = minidom.parseString(xml.encode('utf-8') if isinstance(xml, str) else xml).documentElement
+    except Exception as ex:
+        return 'Schema inválido: XML mal formado (%s)' % ex
+    if validar_schema and doc.localName != raiz:
+        return "Schema inválido: elemento raiz '%s', esperado '%s'" % (doc.localName, raiz)
+    if validar_assinatura and not doc.getElementsByTagNameNS('*', 'Signature'):
+        return 'Assinatura inválida: arquivo sem assinatura digital'
+    return None
+
+
+def validar(raiz):
+    def operacao(args):
+        erro = erro_xml(args.get('xml', ''), raiz, args.get('validarAssinatura') == 'true',
+                        args.get('validarSchema') == 'true')
+        return 'Erro - ' + erro if erro else 'Sucesso - arquivo %s válido' % raiz
+    return operacao
+
+
+def enviar(raiz):
+    def operacao(args):
+        try:
+            with zipfile.ZipFile(io.BytesIO(base64.b64decode(args.get('arquivoZip', '')))) as z:
+                nomes = z.namelist()
+                if len(nomes) != 1:
+                    return 'Erro - o zip deve conter um único arquivo XML, contém %d' % len(nomes)
+                xml = z.read(nomes[0])
+        except zipfile.BadZipFile as ex:
+            return 'Erro - arquivo zip inválido (%s)' % ex
+        erro = erro_xml(xml, raiz)
+        if erro:
+            return 'Erro - ' + erro
+        recibo = '%015d' % numero()
+        datas = ' a '.join(v[:10] for k, v in args.items() if k.startswith('data'))
+        recibos_paf[recibo] = (raiz, args.get('cnpj'), datas)
+        return 'Sucesso - arquivo recebido. Recibo: %s' % recibo
+    return operacao
+
+
+def consultar(args):
+    recibo = args.get('recibo', '')
+    if recibo not in recibos_paf:
+        return 'Erro - recibo %s não localizado' % recibo
+    return 'Sucesso - recibo %s: %s do CNPJ %s (%s) processado' % ((recibo,) + recibos_paf[recibo])
+
+
+OPERACOES_PAF = {
+    'ValidarReducaoZ': validar('ReducaoZ'), 'EnviarReducaoZ': enviar('ReducaoZ'), 'Consultar': consultar,
+    'ValidarEstoque': validar('Estoque'), 'EnviarEstoque': enviar('Estoque'),
+}
+
+
 # --- SOAP --------------------------------------------------------------------------------------
 
 def envelope(versao, corpo, cabecalho=''):
@@ -313,6 +369,14 @@ def responder_soap(tipo, acao, corpo):
     versao = '1.2' if 'soap+xml' in tipo else '1.1'
     env = minidom.parseString(corpo).documentElement
     pedido = filhos(achar(env, 'Body'))[0]
+    if pedido.namespaceURI == 'http://tempuri.org/' and pedido.localName in OPERACOES_PAF:
+        operacao = pedido.localName
+        if acao != 'http://tempuri.org/' + operacao:
+            return 500, versao, envelope(versao, falha(versao, 'SOAPAction %s não é a de %s' % (acao, operacao)))
+        with trava:
+            resultado = escape(OPERACOES_PAF[operacao]({c.localName: texto(c) for c in filhos(pedido)}))
+        return 200, versao, envelope(versao, el(operacao + 'Response', el(operacao + 'Result', resultado),
+                                                xmlns='http://tempuri.org/'))
     cab = filhos(achar(env, 'Header')) if achar(env, 'Header') else []
     embrulhado = pedido.localName not in ('nfeDadosMsg', 'cteDadosMsg')
     doc = filhos(achar(pedido, 'nfeDadosMsg') if embrulhado else pedido)[0]
