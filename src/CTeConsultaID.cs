@@ -14,8 +14,8 @@ namespace IxreLor
     public class CTeConsultaID
     {
         /// <summary>
-        /// Builds the CT-e query endpoint from the state code and sends the request; any failure is
-        /// reported only through resposta.
+        /// Builds the CT-e query endpoint from the state code and sends the request; a failure returns
+        /// false with its text in resposta.
         /// </summary>
         public bool Consulta(ref string UF, ref string xcodUF, ref string tipoAmb, ref string xtipoCert, ref string CertficadoApelido, ref string CertificadoPath, ref string CertificadoSenha, ref string xmlIN, ref string resposta)
         {
@@ -161,9 +161,8 @@ namespace IxreLor
                 }
                 catch (Exception ex)
                 {
-                    // The return value stays true here even when the call throws, so the caller
-                    // can only detect the failure from resposta.
                     resposta = ex.ToString();
+                    retorno = false;
                 }
             }
 

@@ -159,9 +159,8 @@ namespace IxreLor
                 }
                 catch (Exception ex)
                 {
-                    // The return value stays true even after an exception, so failure appears only
-                    // in the resposta text.
                     resposta = ex.ToString();
+                    retorno = false;
                 }
             }
 

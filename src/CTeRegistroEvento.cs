@@ -12,8 +12,8 @@ namespace IxreLor
     public class CTeRegistroEvento
     {
         /// <summary>
-        /// Returns false only when UF is AP, PE or RR or when no certificate is found. A failed
-        /// SOAP call still returns true, and the exception text is placed in resposta.
+        /// Returns false when UF is AP, PE or RR or when no certificate is found. A failed
+        /// SOAP call also returns false, and the exception text is placed in resposta.
         /// </summary>
         public Boolean Registra(ref string UF, ref string xcodUF, ref string tipoAmb, ref string xtipoCert, ref string CertficadoApelido, ref string CertificadoPath, 
                                      ref string CertificadoSenha, ref string xmlIN, ref string resposta)
@@ -139,8 +139,6 @@ namespace IxreLor
                 lsucesso = false;
                 return lsucesso;
             }
-            // From here success means only that the certificate was found. The outcome of the call
-            // is judged from resposta.
             lsucesso = true;
 
             try
@@ -159,6 +157,7 @@ namespace IxreLor
             catch (Exception ex)
             {
                 resposta = ex.ToString();
+                lsucesso = false;
             }
             return lsucesso;
         }

@@ -12,7 +12,7 @@ namespace IxreLor
     public class CTeRetornoLote
     {
         /// <summary>
-        /// Returns false only when no certificate is found. Call failures return true with the
+        /// Returns false when no certificate is found. Call failures return false with the
         /// exception text in resposta.
         /// </summary>
         public Boolean Retorno(ref string UF, ref string xcodUF, ref string tipoAmb, ref string xtipoCert, ref string CertficadoApelido, ref string CertificadoPath, 
@@ -139,7 +139,6 @@ namespace IxreLor
                 lsucesso = false;
                 return lsucesso;
             }
-            // true means only that the certificate was found.
             lsucesso = true;
 
             try
@@ -156,6 +155,7 @@ namespace IxreLor
             catch (Exception ex)
             {
                 resposta = ex.ToString();
+                lsucesso = false;
             }
             return lsucesso;
         }

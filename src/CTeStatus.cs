@@ -12,8 +12,8 @@ namespace IxreLor
     public class CTeStatus
     {
         /// <summary>
-        /// Returns false when no certificate is found or when loading it throws. A failing SOAP
-        /// call still returns true.
+        /// Returns false when no certificate is found, when loading it throws or when the SOAP
+        /// call fails.
         /// </summary>
         public bool Status(ref string UF, ref string xcodUF, ref string tipoAmb, ref string xtipoCert, ref string CertficadoApelido, ref string CertificadoPath, 
                                      ref string CertificadoSenha, ref string xmlIN, ref string resposta)
@@ -140,7 +140,6 @@ namespace IxreLor
                     lsucesso = false;
                     return lsucesso;
                 }
-                // From here the result is true even when the inner call fails.
                 lsucesso = true;
 
 
@@ -158,6 +157,7 @@ namespace IxreLor
                 catch (Exception ex)
                 {
                     resposta = ex.ToString();
+                    lsucesso = false;
                 }
                 return lsucesso;
             }

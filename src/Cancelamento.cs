@@ -94,8 +94,6 @@ namespace IxreLor
                 }
             }
 
-            // MS is also listed in the shared group below, and because that block runs later it
-            // overwrites this state-specific URL.
             if (UF == "MS")
             {
                 if (tipoAmb == "P")
@@ -168,8 +166,6 @@ namespace IxreLor
                 }
             }
 
-            // These checks are not mutually exclusive, so the last matching block decides the URL;
-            // reordering them changes the endpoint.
             if (UF == "MA" | UF == "PA" | UF == "PI" | UF == "RN")
             {
                 if (tipoAmb == "P")
@@ -182,9 +178,7 @@ namespace IxreLor
                 }
             }
 
-            // Because this block runs after the MS branch above, an MS request is sent to this
-            // shared service.
-            if (UF == "AC" | UF == "AL" | UF == "AP" | UF == "DF" | UF == "MS" | UF == "PB" | UF == "RJ" | UF == "RO" | UF == "RR" | UF == "SC" | UF == "SE" | UF == "TO" | UF == "ES")
+            if (UF == "AC" | UF == "AL" | UF == "AP" | UF == "DF" | UF == "PB" | UF == "RJ" | UF == "RO" | UF == "RR" | UF == "SC" | UF == "SE" | UF == "TO" | UF == "ES")
             {
                 if (tipoAmb == "P")
                 {

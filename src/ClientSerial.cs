@@ -12,6 +12,7 @@ namespace IxreLor
     {
         private static SerialPort SerialPort = new SerialPort();
         private static string DadosLidos;
+        private static readonly object Trava = new object();
 
         public static int Status()
         {
@@ -38,8 +39,7 @@ namespace IxreLor
                 SerialPort.StopBits = System.IO.Ports.StopBits.One;
                 SerialPort.DtrEnable = true;
                 SerialPort.RtsEnable = false;
-                // The handler is attached on every successful open attempt, and after reopening
-                // each receive event appends the data more than once.
+                SerialPort.DataReceived -= new SerialDataReceivedEventHandler(SerialPort_OnReceiveData);
                 SerialPort.DataReceived += new SerialDataReceivedEventHandler(SerialPort_OnReceiveData);               
                 SerialPort.Open();
             }
@@ -60,7 +60,7 @@ namespace IxreLor
         public static int Envia(string dados)
         {
             // Sending clears the buffer, so Recebe returns only what arrived after the last send.
-            DadosLidos = "";
+            lock (Trava) DadosLidos = "";
             if (!SerialPort.IsOpen) return 0;
             SerialPort.Write(dados);
             return 1;
@@ -68,7 +68,7 @@ namespace IxreLor
 
         public static int EnviaBytes(byte[] dados)
         {
-            DadosLidos = "";
+            lock (Trava) DadosLidos = "";
             if (!SerialPort.IsOpen) return 0;
             SerialPort.Write(dados, 0, dados.Length);
             return 1;
@@ -84,8 +84,8 @@ namespace IxreLor
 
         private static void SerialPort_OnReceiveData(object sender, System.IO.Ports.SerialDataReceivedEventArgs e)
         {
-            // Runs on a thread-pool thread and appends to the string without locking.
-            DadosLidos += SerialPort.ReadExisting();
+            // Runs on a thread-pool thread, so the append takes the same lock as the sends.
+            lock (Trava) DadosLidos += SerialPort.ReadExisting();
         }
     }
 }

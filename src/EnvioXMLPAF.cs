@@ -47,9 +47,7 @@ namespace IxreLor
             {
                 servico.ClientCertificates.Add(certificado);
                 resposta = servico.ValidarReducaoZ(false, true, node.OuterXml);
-                // With IndexOf > 0, a text that begins exactly with the marker at position 0 does
-                // not count as an error.
-                if (resposta.ToUpper().IndexOf("SCHEMA INVÁLIDO:") > 0)
+                if (resposta.ToUpper().IndexOf("SCHEMA INVÁLIDO:") >= 0)
                 {
                     lsucesso = false;
                 }
@@ -133,8 +131,7 @@ namespace IxreLor
             {
                 servico.ClientCertificates.Add(certificado);
                 resposta=  servico.Consultar(Recibo);
-                // This comparison is case-sensitive, unlike the ToUpper used in the validations.
-                if (resposta.IndexOf("Schema inválido:") > 0) 
+                if (resposta.ToUpper().IndexOf("SCHEMA INVÁLIDO:") >= 0) 
                 {
                     lsucesso = false;
                 }
@@ -148,8 +145,7 @@ namespace IxreLor
         }
 
         /// <summary>
-        /// Validates the stock XML. Returns false when the response has a schema error outside
-        /// position 0.
+        /// Validates the stock XML. Returns false when the response has a schema error.
         /// </summary>
         public Boolean ValidaEstoque(ref string xtipoCert, ref string CertficadoApelido, ref string CertificadoPath, ref string CertificadoSenha, ref string xmlIN, ref string resposta)
         {
@@ -181,7 +177,7 @@ namespace IxreLor
             {
                 servico.ClientCertificates.Add(certificado);
                 resposta =servico.ValidarEstoque(false, true, node.OuterXml);
-                if (resposta.ToUpper().IndexOf("SCHEMA INVÁLIDO:") > 0)
+                if (resposta.ToUpper().IndexOf("SCHEMA INVÁLIDO:") >= 0)
                 {
                     lsucesso = false;
                 }

@@ -349,6 +349,11 @@ OPERACOES_PAF = {
 }
 
 
+# SEFAZ Virtual (SVRS e SVAN): cada host atende só os cUF das UFs que usam aquele serviço.
+UFS_VIRTUAIS = {'sefazvirtual.rs.gov.br': {'12', '27', '16', '53', '32', '25', '33', '24', '11', '14', '42', '28', '17'},
+                'sefazvirtual.fazenda.gov.br': {'21', '15', '22', '24'}}
+
+
 # --- SOAP --------------------------------------------------------------------------------------
 
 def envelope(versao, corpo, cabecalho=''):
@@ -364,8 +369,8 @@ def falha(versao, razao):
               el('soap:Reason', el('soap:Text', escape(razao), xml_lang='pt')))
 
 
-def responder_soap(tipo, acao, corpo):
-    """Devolve (status, versão SOAP, XML da resposta) para um pedido SOAP."""
+def responder_soap(tipo, acao, corpo, host=''):
+    """Devolve (status, versão SOAP, XML da resposta) para um pedido SOAP feito a host."""
     versao = '1.2' if 'soap+xml' in tipo else '1.1'
     env = minidom.parseString(corpo).documentElement
     pedido = filhos(achar(env, 'Body'))[0]
@@ -387,6 +392,9 @@ def responder_soap(tipo, acao, corpo):
         return 500, versao, envelope(versao, falha(versao, 'Mensagem %s em %s (ação %s) não é atendida aqui' % (
             doc.localName, pedido.namespaceURI, acao)))
     cuf = texto(cab[0], 'cUF') if cab else ''
+    ufs = next((u for sufixo, u in UFS_VIRTUAIS.items() if host.endswith(sufixo)), None)
+    if ufs is not None and cuf not in ufs:
+        return 500, versao, envelope(versao, falha(versao, 'UF %s não é atendida por %s' % (cuf, host)))
     with trava:
         retorno = resposta(doc, cuf)
     resultado = el(operacao + 'Result', retorno, **({} if embrulhado else {'xmlns': ns_servico}))
@@ -439,7 +447,7 @@ class Proxy(http.server.BaseHTTPRequestHandler):
         tipo = self.headers.get('Content-Type', '')
         acao = (self.headers.get('SOAPAction') or (re.findall(r'action="?([^";]+)', tipo) or [''])[0]).strip('"')
         try:
-            status, versao, resposta = responder_soap(tipo, acao, corpo)
+            status, versao, resposta = responder_soap(tipo, acao, corpo, self.headers.get('Host', '').split(':')[0])
         except Exception as ex:
             self.send_error(400, 'Pedido SOAP inválido: %s' % ex)
             return

@@ -68,5 +68,18 @@ namespace IxreLor.Tests
             Assert.False(new CTeRegistroEvento().Registra(ref UF, ref xcodUF, ref tipoAmb, ref tipo, ref apelido, ref caminho, ref senha, ref xml, ref resposta));
             Assert.Equal("antes", resposta);
         }
+
+        [Fact]
+        public void ServicosDoCTe_FalhaNaChamadaDevolveFalse()
+        {
+            // Uma consulta de NF-e não é atendida pelos serviços do CT-e, que respondem com um SOAP fault.
+            foreach (Apoio.Servico servico in new Apoio.Servico[] { new CTeStatus().Status, new CTeEnvio().Envio, new CTeRetornoLote().Retorno, new CTeConsultaID().Consulta, new CTeRegistroEvento().Registra })
+            {
+                string UF = "RS", xcodUF = "43", tipoAmb = "H", tipo = "A1", apelido = "", caminho = Apoio.A1, senha = Apoio.Senha, resposta = null;
+                string xml = "<consSitNFe versao=\"3.10\" xmlns=\"http://www.portalfiscal.inf.br/nfe\"><tpAmb>2</tpAmb><xServ>CONSULTAR</xServ><chNFe>" + Apoio.NovaChave("43") + "</chNFe></consSitNFe>";
+                Assert.False(servico(ref UF, ref xcodUF, ref tipoAmb, ref tipo, ref apelido, ref caminho, ref senha, ref xml, ref resposta), servico.Method.DeclaringType.Name);
+                Assert.Contains("SoapException", resposta);
+            }
+        }
     }
 }

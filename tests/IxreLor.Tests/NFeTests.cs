@@ -27,9 +27,9 @@ namespace IxreLor.Tests
             return Apoio.Chamar(new ConsultaNFe().Consulta, "RS", "43", "<consSitNFe versao=\"3.10\" xmlns=\"" + NsNfe + "\"><tpAmb>2</tpAmb><xServ>CONSULTAR</xServ><chNFe>" + chave + "</chNFe></consSitNFe>", "55");
         }
 
-        static string Cancelar(string chave, string nProt)
+        static string Cancelar(string chave, string nProt, string UF = "RS", string xcodUF = "43")
         {
-            return Apoio.Chamar(new Cancelamento().Cancela, "RS", "43", "<cancNFe versao=\"2.00\" xmlns=\"" + NsNfe + "\"><infCanc Id=\"ID" + chave + "\"><tpAmb>2</tpAmb><xServ>CANCELAR</xServ><chNFe>" + chave + "</chNFe><nProt>" + nProt + "</nProt><xJust>Erro na digitacao do pedido</xJust></infCanc></cancNFe>");
+            return Apoio.Chamar(new Cancelamento().Cancela, UF, xcodUF, "<cancNFe versao=\"2.00\" xmlns=\"" + NsNfe + "\"><infCanc Id=\"ID" + chave + "\"><tpAmb>2</tpAmb><xServ>CANCELAR</xServ><chNFe>" + chave + "</chNFe><nProt>" + nProt + "</nProt><xJust>Erro na digitacao do pedido</xJust></infCanc></cancNFe>");
         }
 
         [Fact]
@@ -100,6 +100,13 @@ namespace IxreLor.Tests
             Autorizar(chave, "22222222000191");
             Assert.Equal("222", Apoio.Valor(Cancelar(chave, "143260000000000"), "cStat"));
             Assert.Equal("100", Apoio.Valor(Consultar(chave), "cStat"));
+        }
+
+        [Fact]
+        public void Cancelamento_MSVaiAoServidorDoEstado()
+        {
+            // O MS tem servidor próprio: a SEFAZ Virtual do RS não atende o cUF 50.
+            Assert.Equal("217", Apoio.Valor(Cancelar(Apoio.NovaChave("50"), "150260000000000", "MS", "50"), "cStat"));
         }
 
         [Fact]
