@@ -131,9 +131,9 @@ namespace IxreLor
                 }
             }                     
 
-            IxreLor.svrsCTeConsulta.CteConsulta objNFeServices = new IxreLor.svrsCTeConsulta.CteConsulta();
+            IxreLor.svrsCTeConsulta.CteConsulta objCTeServices = new IxreLor.svrsCTeConsulta.CteConsulta();
 
-            objNFeServices.Url = xURLWS;
+            objCTeServices.Url = xURLWS;
 
             CertificadoDigital cert = new CertificadoDigital();
             X509Certificate2 X509Cert = cert.Certificado(xtipoCert, CertficadoApelido, CertificadoPath, CertificadoSenha);
@@ -153,10 +153,10 @@ namespace IxreLor
                     cab.cUF = xcodUF;
                     // The header version is fixed at 3.00.
                     cab.versaoDados = "3.00";
-                    objNFeServices.cteCabecMsgValue = cab;
-                    objNFeServices.ClientCertificates.Add(X509Cert);
+                    objCTeServices.cteCabecMsgValue = cab;
+                    objCTeServices.ClientCertificates.Add(X509Cert);
 
-                    resposta = objNFeServices.cteConsultaCT(xmlIN2).OuterXml;
+                    resposta = objCTeServices.cteConsultaCT(xmlIN2).OuterXml;
 
                 }
                 catch (Exception ex)

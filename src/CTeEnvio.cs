@@ -131,9 +131,9 @@ namespace IxreLor
             }
 
 
-            IxreLor.svrsCTeRecepcao.CteRecepcao objNFeServices = new IxreLor.svrsCTeRecepcao.CteRecepcao();
+            IxreLor.svrsCTeRecepcao.CteRecepcao objCTeServices = new IxreLor.svrsCTeRecepcao.CteRecepcao();
 
-            objNFeServices.Url = xURLWS;
+            objCTeServices.Url = xURLWS;
 
             CertificadoDigital cert = new CertificadoDigital();
             X509Certificate2 X509Cert = cert.Certificado(xtipoCert, CertficadoApelido, CertificadoPath, CertificadoSenha);
@@ -150,11 +150,11 @@ namespace IxreLor
                     IxreLor.svrsCTeRecepcao.cteCabecMsg cab = new IxreLor.svrsCTeRecepcao.cteCabecMsg();
                     cab.cUF = xcodUF;
                     cab.versaoDados = "3.00";
-                    objNFeServices.cteCabecMsgValue = cab;
-                    objNFeServices.ClientCertificates.Add(X509Cert);
+                    objCTeServices.cteCabecMsgValue = cab;
+                    objCTeServices.ClientCertificates.Add(X509Cert);
 
                     // The batch element is sent as is, so it must already be signed.
-                    resposta = objNFeServices.cteRecepcaoLote(xmlIN2).OuterXml;
+                    resposta = objCTeServices.cteRecepcaoLote(xmlIN2).OuterXml;
 
                 }
                 catch (Exception ex)
