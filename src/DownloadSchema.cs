@@ -23,7 +23,7 @@ namespace IxreLor
             {
                 // Shows the error in a dialog and then returns false. It blocks the UI thread in
                 // unattended use.
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
                 return false;
             }
         }
